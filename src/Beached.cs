@@ -73,7 +73,7 @@ public class Beached : BaseUnityPlugin
     {
         orig(self);
         // The hooks are added once even though OnModsInit can fire again. IsInit is set only after
-        // both hooks succeed.
+        // all the room hooks succeed.
         if (!IsInit)
         {
             RemixMenu = new OptionsMenu(this);
@@ -95,6 +95,7 @@ public class Beached : BaseUnityPlugin
             {
                 On.Room.LoadFromDataString += Room_LoadFromDataString;
                 On.Room.SlugcatGamemodeUniqueRoomSettings += Room_SlugcatGamemodeUniqueRoomSettings;
+                On.Room.AddObject += Room_AddObject;
                 IsInit = true;
             }
 

@@ -202,6 +202,30 @@ public class BeachedTests
     }
 
     [Fact]
+    public void SnowAndBlizzardsAreDroppedWhileTheirTogglesAreOn()
+    {
+        SnowSource snow = new SnowSource();
+        LocalBlizzard blizzard = new LocalBlizzard();
+        UpdatableAndDeletable[] Kept(bool snowOn, bool blizzardOn)
+        {
+            Beached.RemixMenu.SnowBool.Value = snowOn;
+            Beached.RemixMenu.BlizzardBool.Value = blizzardOn;
+            Room room = NewRoom();
+            room.AddObject(snow);
+            room.AddObject(blizzard);
+            return room.objects.ToArray();
+        }
+
+        Assert.Empty(Kept(true, true));
+        Assert.Equal(new UpdatableAndDeletable[] { snow }, Kept(false, true));
+        Assert.Equal(new UpdatableAndDeletable[] { blizzard }, Kept(true, false));
+
+        Room gameless = new Room(null, new World(), new AbstractRoom(3));
+        gameless.AddObject(new UpdatableAndDeletable());
+        Assert.Empty(gameless.objects);
+    }
+
+    [Fact]
     public void UniqueRoomSettingsClearDangerPerToggle()
     {
         RoomRain.DangerType Danger(RoomRain.DangerType danger, bool rain, bool blizzard)
