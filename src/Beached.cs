@@ -212,7 +212,7 @@ public class Beached : BaseUnityPlugin
             {
                 // Camera Y is flipped against the room height in pixels at 20 per tile. With
                 // Height 40 and a file value of 100 this gives -(800 - 800 + 100) = -100.
-                self.cameraPositions[l] = new Vector2(Convert.ToSingle(array3[l].Split(',')[0], CultureInfo.InvariantCulture), -(800f - (float)self.Height * 20f + Convert.ToSingle(array3[l].Split(',')[1])));
+                self.cameraPositions[l] = new Vector2(Convert.ToSingle(array3[l].Split(',')[0], CultureInfo.InvariantCulture), -(800f - (float)self.Height * 20f + Convert.ToSingle(array3[l].Split(',')[1], CultureInfo.InvariantCulture)));
             }
             self.DefaultTile = null;
             // Items are placed only on the first realization of a room in a live world. Arena
@@ -506,9 +506,9 @@ public class Beached : BaseUnityPlugin
             SnowBool = config.Bind("Beached_Snow_Bool", true);
             BlizzardBool = config.Bind("Beached_Blizzard_Bool", true);
 
-            // Defaults to on, so new installs flood every room at level 30 until a player turns it
-            // off.
-            AllWater = config.Bind("Beached_All_Water_Bool", true);
+            // Defaults to off, so new installs keep the removal toggles until a player floods the
+            // rooms.
+            AllWater = config.Bind("Beached_All_Water_Bool", false);
             WaterLevelInt = config.Bind("Water_Level_int", 30);
 
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Menu.Remix;
 using Menu.Remix.MixedUI;
@@ -57,7 +58,7 @@ public class BeachedTests
                 tiles += rows[r][x] + "|";
             }
         }
-        return new[] { "test", rows[0].Length + "*" + rows.Length + "|" + water, "-40*-20", "100,100|300,50", "", items, "", "", "", "", "", tiles };
+        return new[] { "test", rows[0].Length + "*" + rows.Length + "|" + water, "-40*-20", "100,100|300,50.5", "", items, "", "", "", "", "", tiles };
     }
 
     private static string[] PlainRoom(string water)
@@ -83,7 +84,8 @@ public class BeachedTests
     {
         Beached.OptionsMenu menu = Beached.RemixMenu;
         Configurable<bool>[] toggles = { menu.WaterBool, menu.AcidBool, menu.VoidBool, menu.RainBool, menu.WaterFallBool, menu.SnowBool, menu.BlizzardBool, menu.AllWater };
-        Assert.All(toggles, toggle => Assert.True(toggle.Value));
+        Assert.All(toggles.Take(7), toggle => Assert.True(toggle.Value));
+        Assert.False(menu.AllWater.Value);
         Assert.Equal(30, menu.WaterLevelInt.Value);
 
         menu.Initialize();
@@ -111,7 +113,6 @@ public class BeachedTests
     [Fact]
     public void LiquidIsRemovedOnlyWhileItsToggleIsOn()
     {
-        Beached.RemixMenu.AllWater.Value = false;
         Room removed = Load(PlainRoom("2|1"));
         Assert.False(removed.water);
         Assert.Equal(-1, removed.defaultWaterLevel);
@@ -132,6 +133,7 @@ public class BeachedTests
     [Fact]
     public void AllWaterFloodsAtTheSlidersRow()
     {
+        Beached.RemixMenu.AllWater.Value = true;
         Beached.RemixMenu.WaterLevelInt.Value = 1;
         Room room = Load(PlainRoom("-1|0"));
         Assert.True(room.water);
@@ -152,12 +154,16 @@ public class BeachedTests
             "0,7 0,1 0,7 0,8 0,8",
             "0,8 0,2,6 0,10 0,11 0",
             "1,4,3 1,3 1,5 1,9 1,12");
+        // A decimal camera value is read the same under a culture with a decimal comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Room room = Load(lines);
+        CultureInfo.CurrentCulture = culture;
 
         Assert.Equal(5, room.Width);
         Assert.Equal(4, room.Height);
         Assert.Equal((-40f, -20f), (room.lightAngle.x, room.lightAngle.y));
-        Assert.Equal(new[] { (100f, -820f), (300f, -770f) }, room.cameraPositions.Select(camera => (camera.x, camera.y)));
+        Assert.Equal(new[] { (100f, -820f), (300f, -770.5f) }, room.cameraPositions.Select(camera => (camera.x, camera.y)));
 
         Room.Tile[,] tiles = room.Tiles;
         Assert.Equal(Room.Tile.TerrainType.Solid, tiles[0, 0].Terrain);
