@@ -146,7 +146,6 @@ public class BeachedTests
     [Fact]
     public void LayoutIsReadFromTheFile()
     {
-        Beached.RemixMenu.AllWater.Value = false;
         Beached.RemixMenu.WaterBool.Value = false;
         Beached.RemixMenu.WaterFallBool.Value = false;
         string[] lines = RoomLines("1|1", "",
