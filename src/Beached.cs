@@ -28,17 +28,17 @@ public class Beached : BaseUnityPlugin
     /// </summary>
     public static uint ComputeStringHash(string s)
     {
-        uint num = 0u;
+        uint hash = 0u;
         if (s != null)
         {
-            num = 2166136261u;
+            hash = 2166136261u;
             for (int i = 0; i < s.Length; i++)
             {
-                num = ((uint)s[i] ^ num) * 16777619u;
+                hash = ((uint)s[i] ^ hash) * 16777619u;
             }
         }
 
-        return num;
+        return hash;
     }
 
     /// <summary>
@@ -166,7 +166,7 @@ public class Beached : BaseUnityPlugin
     {
             // Run first, so the index-based parsing below reads the lines in their current layout.
             RoomPreprocessor.VersionFix(ref lines);
-            string[] array = lines[1].Split('*');
+            string[] size = lines[1].Split('*');
 
             //If The Number Is -1, There Is No Water. Anything Else And You Will Have Water
             if ((lines[1].Split('|')[1] == "-1" || CheckLiquid(self)) && !RemixMenu.AllWater.Value)
@@ -201,92 +201,92 @@ public class Beached : BaseUnityPlugin
             self.waterInFrontOfTerrain = Convert.ToInt32(lines[1].Split('|')[2], CultureInfo.InvariantCulture) == 1;
         }
 
-            array = lines[1].Split('|')[0].Split('*');
-            self.Width = Convert.ToInt32(array[0], CultureInfo.InvariantCulture);
-            self.Height = Convert.ToInt32(array[1], CultureInfo.InvariantCulture);
-            string[] array2 = lines[2].Split('|')[0].Split('*');
-            self.lightAngle = new Vector2(Convert.ToSingle(array2[0], CultureInfo.InvariantCulture), Convert.ToSingle(array2[1], CultureInfo.InvariantCulture));
-            string[] array3 = lines[3].Split('|');
-            self.cameraPositions = new Vector2[array3.Length];
-            for (int l = 0; l < array3.Length; l++)
+            size = lines[1].Split('|')[0].Split('*');
+            self.Width = Convert.ToInt32(size[0], CultureInfo.InvariantCulture);
+            self.Height = Convert.ToInt32(size[1], CultureInfo.InvariantCulture);
+            string[] angle = lines[2].Split('|')[0].Split('*');
+            self.lightAngle = new Vector2(Convert.ToSingle(angle[0], CultureInfo.InvariantCulture), Convert.ToSingle(angle[1], CultureInfo.InvariantCulture));
+            string[] cameras = lines[3].Split('|');
+            self.cameraPositions = new Vector2[cameras.Length];
+            for (int i = 0; i < cameras.Length; i++)
             {
                 // Camera Y is flipped against the room height in pixels at 20 per tile. With
                 // Height 40 and a file value of 100 this gives -(800 - 800 + 100) = -100.
-                self.cameraPositions[l] = new Vector2(Convert.ToSingle(array3[l].Split(',')[0], CultureInfo.InvariantCulture), -(800f - (float)self.Height * 20f + Convert.ToSingle(array3[l].Split(',')[1], CultureInfo.InvariantCulture)));
+                self.cameraPositions[i] = new Vector2(Convert.ToSingle(cameras[i].Split(',')[0], CultureInfo.InvariantCulture), -(800f - (float)self.Height * 20f + Convert.ToSingle(cameras[i].Split(',')[1], CultureInfo.InvariantCulture)));
             }
             self.DefaultTile = null;
             // Items are placed only on the first realization of a room in a live world. Arena
             // sessions get them only when their setup allows level items.
             if (self.world != null && self.game != null && self.abstractRoom.firstTimeRealized && (!self.game.IsArenaSession || self.game.GetArenaGameSession.GameTypeSetup.levelItems))
             {
-                string[] array7 = lines[5].Split('|');
+                string[] items = lines[5].Split('|');
                 // The last segment follows a trailing '|' and is skipped; the same holds for the
                 // tile list below.
-                for (int n = 0; n < array7.Length - 1; n++)
+                for (int i = 0; i < items.Length - 1; i++)
                 {
                     // The file numbers tiles from 1 and counts rows from the top, so x is shifted
                     // down by one and y is flipped against Height.
-                    IntVector2 intVector = new IntVector2(Convert.ToInt32(array7[n].Split(',')[1], CultureInfo.InvariantCulture) - 1, self.Height - Convert.ToInt32(array7[n].Split(',')[2], CultureInfo.InvariantCulture));
-                    bool flag = Convert.ToInt32(array7[n].Split(',')[0], CultureInfo.InvariantCulture) == 1;
-                    bool flag2;
-                    if (flag)
+                    IntVector2 itemTile = new IntVector2(Convert.ToInt32(items[i].Split(',')[1], CultureInfo.InvariantCulture) - 1, self.Height - Convert.ToInt32(items[i].Split(',')[2], CultureInfo.InvariantCulture));
+                    bool isSpear = Convert.ToInt32(items[i].Split(',')[0], CultureInfo.InvariantCulture) == 1;
+                    bool spawn;
+                    if (isSpear)
                     {
                         // Type 1 (spear) spawns with a 60% chance and any other type with 75%, but
                         // only 0 (rock) and 1 (spear) create an object.
-                        flag2 = (UnityEngine.Random.value < 0.6f);
+                        spawn = (UnityEngine.Random.value < 0.6f);
                     }
                     else
                     {
-                        flag2 = (UnityEngine.Random.value < 0.75f);
+                        spawn = (UnityEngine.Random.value < 0.75f);
                     }
-                    bool flag3 = flag2;
+                    bool flag3 = spawn;
                     if (flag3)
                     {
                         EntityID newID = self.game.GetNewID(-self.abstractRoom.index);
-                        int num = Convert.ToInt32(array7[n].Split(',')[0], CultureInfo.InvariantCulture);
-                        bool flag4 = num != 0;
+                        int type = Convert.ToInt32(items[i].Split(',')[0], CultureInfo.InvariantCulture);
+                        bool flag4 = type != 0;
                         if (flag4)
                         {
-                            bool flag5 = num == 1;
+                            bool flag5 = type == 1;
                             if (flag5)
                             {
-                                self.abstractRoom.AddEntity(new AbstractSpear(self.world, null, new WorldCoordinate(self.abstractRoom.index, intVector.x, intVector.y, -1), newID, false));
+                                self.abstractRoom.AddEntity(new AbstractSpear(self.world, null, new WorldCoordinate(self.abstractRoom.index, itemTile.x, itemTile.y, -1), newID, false));
                             }
                         }
                         else
                         {
-                            self.abstractRoom.AddEntity(new AbstractPhysicalObject(self.world, AbstractPhysicalObject.AbstractObjectType.Rock, null, new WorldCoordinate(self.abstractRoom.index, intVector.x, intVector.y, -1), newID));
+                            self.abstractRoom.AddEntity(new AbstractPhysicalObject(self.world, AbstractPhysicalObject.AbstractObjectType.Rock, null, new WorldCoordinate(self.abstractRoom.index, itemTile.x, itemTile.y, -1), newID));
                         }
                     }
                 }
             }
             self.Tiles = new Room.Tile[self.Width, self.Height];
-            for (int num2 = 0; num2 < self.Width; num2++)
+            for (int x = 0; x < self.Width; x++)
             {
-                for (int num3 = 0; num3 < self.Height; num3++)
+                for (int y = 0; y < self.Height; y++)
                 {
                     // Water value per tile is 0 above the water line, 1 below it, and 2 on the
                     // surface row. With a level of -1 every tile gets 0.
-                    self.Tiles[num2, num3] = new Room.Tile(num2, num3, 0, false, false, false, 0, ((num3 <= self.defaultWaterLevel) ? 1 : 0) + ((num3 == self.defaultWaterLevel) ? 1 : 0));
+                    self.Tiles[x, y] = new Room.Tile(x, y, 0, false, false, false, 0, ((y <= self.defaultWaterLevel) ? 1 : 0) + ((y == self.defaultWaterLevel) ? 1 : 0));
                 }
             }
-            List<IntVector2> list = new List<IntVector2>();
-            List<IntVector2> list2 = new List<IntVector2>();
-            List<int> list3 = new List<int>();
-            int num4 = -1;
-            List<IntVector2> list4 = new List<IntVector2>();
+            List<IntVector2> hiveTiles = new List<IntVector2>();
+            List<IntVector2> garbageHoles = new List<IntVector2>();
+            List<int> hiveGroups = new List<int>();
+            int highestHiveGroup = -1;
+            List<IntVector2> waterFallTiles = new List<IntVector2>();
             // Tiles are listed column by column from the top row down, so parsing starts at the
             // top-left and wraps to the next column after row 0.
-            IntVector2 intVector2 = new IntVector2(0, self.Height - 1);
-            List<IntVector2> list5 = new List<IntVector2>();
-            string[] array8 = lines[11].Split('|');
-            for (int num5 = 0; num5 < array8.Length - 1; num5++)
+            IntVector2 tile = new IntVector2(0, self.Height - 1);
+            List<IntVector2> wormGrassTiles = new List<IntVector2>();
+            string[] cells = lines[11].Split('|');
+            for (int i = 0; i < cells.Length - 1; i++)
             {
-                string[] array9 = array8[num5].Split(',');
-                self.Tiles[intVector2.x, intVector2.y].Terrain = (Room.Tile.TerrainType)int.Parse(array9[0], NumberStyles.Any, CultureInfo.InvariantCulture);
-                for (int num6 = 1; num6 < array9.Length; num6++)
+                string[] cell = cells[i].Split(',');
+                self.Tiles[tile.x, tile.y].Terrain = (Room.Tile.TerrainType)int.Parse(cell[0], NumberStyles.Any, CultureInfo.InvariantCulture);
+                for (int j = 1; j < cell.Length; j++)
                 {
-                    string s = array9[num6];
+                    string s = cell[j];
                     if (s != null)
                     {
                         // The case values are this method's FNV-1a hashes of the cell tokens; each
@@ -297,50 +297,50 @@ public class Beached : BaseUnityPlugin
                             case 468396612u:
                                 if (s == "10")
                                 {
-                                    list2.Add(intVector2);
+                                    garbageHoles.Add(tile);
                                 }
                                 break;
                             case 485174231u:
                                 if (s == "11")
                                 {
-                                    list5.Add(intVector2);
+                                    wormGrassTiles.Add(tile);
                                 }
                                 break;
                             case 501951850u:
                                 if (s == "12")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].shortCut = 5;
+                                    self.Tiles[tile.x, tile.y].shortCut = 5;
                                 }
                                 break;
                             case 806133968u:
                                 if (s == "5")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].shortCut = 3;
+                                    self.Tiles[tile.x, tile.y].shortCut = 3;
                                 }
                                 break;
                             case 822911587u:
                                 if (s == "4")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].shortCut = 2;
+                                    self.Tiles[tile.x, tile.y].shortCut = 2;
                                 }
                                 break;
                             case 839689206u:
                                 if (s == "7")
                                 {
-                                    Room.AddHiveTile(ref list, ref list3, ref num4, intVector2);
-                                    self.Tiles[intVector2.x, intVector2.y].hive = true;
+                                    Room.AddHiveTile(ref hiveTiles, ref hiveGroups, ref highestHiveGroup, tile);
+                                    self.Tiles[tile.x, tile.y].hive = true;
                                 }
                                 break;
                             case 856466825u:
                                 if (s == "6")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].wallbehind = true;
+                                    self.Tiles[tile.x, tile.y].wallbehind = true;
                                 }
                                 break;
                             case 873244444u:
                                 if (s == "1")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].verticalBeam = true;
+                                    self.Tiles[tile.x, tile.y].verticalBeam = true;
                                 }
                                 break;
                             case 906799682u:
@@ -348,68 +348,68 @@ public class Beached : BaseUnityPlugin
                                 {
                                     // A plain shortcut mark must not downgrade a more specific
                                     // shortcut type set earlier in the same cell.
-                                    if (self.Tiles[intVector2.x, intVector2.y].shortCut < 1)
+                                    if (self.Tiles[tile.x, tile.y].shortCut < 1)
                                     {
-                                        self.Tiles[intVector2.x, intVector2.y].shortCut = 1;
+                                        self.Tiles[tile.x, tile.y].shortCut = 1;
                                     }
                                 }
                                 break;
                             case 923577301u:
                                 if (s == "2")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].horizontalBeam = true;
+                                    self.Tiles[tile.x, tile.y].horizontalBeam = true;
                                 }
                                 break;
                             case 1007465396u:
                                 if (s == "9")
                                 {
-                                    self.Tiles[intVector2.x, intVector2.y].shortCut = 4;
+                                    self.Tiles[tile.x, tile.y].shortCut = 4;
                                 }
                                 break;
                             case 1024243015u:
                                 if (s == "8")
                                 {
-                                    list4.Add(intVector2);
+                                    waterFallTiles.Add(tile);
                                 }
                                 break;
                         }
                     }
                 }
-                intVector2.y--;
-                if (intVector2.y < 0)
+                tile.y--;
+                if (tile.y < 0)
                 {
-                    intVector2.x++;
-                    intVector2.y = self.Height - 1;
+                    tile.x++;
+                    tile.y = self.Height - 1;
                 }
             }
-            if (list2.Count > 0)
+            if (garbageHoles.Count > 0)
             {
-                self.garbageHoles = list2.ToArray();
+                self.garbageHoles = garbageHoles.ToArray();
             }
-            if (num4 > -1)
+            if (highestHiveGroup > -1)
             {
-                // AddHiveTile gives each tile a group index, and num4 is the highest one, so there
-                // are num4 + 1 groups. Each group is counted first and then filled, which keeps
-                // the arrays exact.
-                self.hives = new IntVector2[num4 + 1][];
-                for (int num7 = 0; num7 <= num4; num7++)
+                // AddHiveTile gives each tile a group index, and highestHiveGroup is the highest one,
+                // so there are highestHiveGroup + 1 groups. Each group is counted first and then
+                // filled, which keeps the arrays exact.
+                self.hives = new IntVector2[highestHiveGroup + 1][];
+                for (int group = 0; group <= highestHiveGroup; group++)
                 {
-                    int num8 = 0;
-                    for (int num9 = 0; num9 < list3.Count; num9++)
+                    int count = 0;
+                    for (int i = 0; i < hiveGroups.Count; i++)
                     {
-                        if (list3[num9] == num7)
+                        if (hiveGroups[i] == group)
                         {
-                            num8++;
+                            count++;
                         }
                     }
-                    self.hives[num7] = new IntVector2[num8];
-                    int num10 = 0;
-                    for (int num11 = 0; num11 < list3.Count; num11++)
+                    self.hives[group] = new IntVector2[count];
+                    int filled = 0;
+                    for (int i = 0; i < hiveGroups.Count; i++)
                     {
-                        if (list3[num11] == num7)
+                        if (hiveGroups[i] == group)
                         {
-                            self.hives[num7][num10] = list[num11];
-                            num10++;
+                            self.hives[group][filled] = hiveTiles[i];
+                            filled++;
                         }
                     }
                 }
@@ -419,16 +419,16 @@ public class Beached : BaseUnityPlugin
                 // An empty array rather than null when the room has no hives.
                 self.hives = new IntVector2[0][];
             }
-            List<WaterFall> list6 = new List<WaterFall>();
-            while (list4.Count > 0)
+            List<WaterFall> waterFalls = new List<WaterFall>();
+            while (waterFallTiles.Count > 0)
             {
                 // Each pass takes a waterfall tile with no waterfall tile to its left or above it
                 // as a top-left corner, then runs right along that row.
-                IntVector2 intVector3 = list4[0];
-                for (int num12 = 0; num12 < list4.Count; num12++)
+                IntVector2 corner = waterFallTiles[0];
+                for (int i = 0; i < waterFallTiles.Count; i++)
                 {
-                    intVector3 = list4[num12];
-                    if (!list4.Contains(intVector3 + new IntVector2(-1, 0)) && !list4.Contains(intVector3 + new IntVector2(0, 1)))
+                    corner = waterFallTiles[i];
+                    if (!waterFallTiles.Contains(corner + new IntVector2(-1, 0)) && !waterFallTiles.Contains(corner + new IntVector2(0, 1)))
                     {
                         break;
                     }
@@ -436,34 +436,34 @@ public class Beached : BaseUnityPlugin
                 // A second waterfall row directly below marks a full-strength fall (1). A single
                 // row gives 0.5. The run stops where this pattern changes, and its tiles are
                 // removed so the loop ends.
-                bool flag4 = list4.Contains(intVector3 + new IntVector2(0, -1));
-                int num13 = 0;
-                for (int j = intVector3.x; j < self.TileWidth && list4.Contains(new IntVector2(j, intVector3.y)) && list4.Contains(new IntVector2(j, intVector3.y - 1)) == flag4; j++)
+                bool fullStrength = waterFallTiles.Contains(corner + new IntVector2(0, -1));
+                int width = 0;
+                for (int x = corner.x; x < self.TileWidth && waterFallTiles.Contains(new IntVector2(x, corner.y)) && waterFallTiles.Contains(new IntVector2(x, corner.y - 1)) == fullStrength; x++)
                 {
-                    num13++;
-                    list4.Remove(new IntVector2(j, intVector3.y));
-                    if (flag4)
+                    width++;
+                    waterFallTiles.Remove(new IntVector2(x, corner.y));
+                    if (fullStrength)
                     {
-                        list4.Remove(new IntVector2(j, intVector3.y - 1));
+                        waterFallTiles.Remove(new IntVector2(x, corner.y - 1));
                     }
                 }
-                list6.Add(new WaterFall(self, intVector3, flag4 ? 1f : 0.5f, num13));
+                waterFalls.Add(new WaterFall(self, corner, fullStrength ? 1f : 0.5f, width));
             }
 
 
             //Waterfalls are only added when their removal is turned off
             if (!RemixMenu.WaterFallBool.Value)
         {
-            self.waterFalls = list6.ToArray();
-            for (int num14 = 0; num14 < self.waterFalls.Length; num14++)
+            self.waterFalls = waterFalls.ToArray();
+            for (int i = 0; i < self.waterFalls.Length; i++)
             {
-                self.AddObject(self.waterFalls[num14]);
+                self.AddObject(self.waterFalls[i]);
             }
         }
          
-            if (list5.Count > 0)
+            if (wormGrassTiles.Count > 0)
             {
-                self.AddObject(new WormGrass(self, list5));
+                self.AddObject(new WormGrass(self, wormGrassTiles));
             }
 
             // Must come last, after tiles, hives and objects are set.
