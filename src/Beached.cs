@@ -34,7 +34,7 @@ public class Beached : BaseUnityPlugin
             hash = 2166136261u;
             for (int i = 0; i < s.Length; i++)
             {
-                hash = ((uint)s[i] ^ hash) * 16777619u;
+                hash = (s[i] ^ hash) * 16777619u;
             }
         }
 
@@ -166,7 +166,6 @@ public class Beached : BaseUnityPlugin
     {
             // Run first, so the index-based parsing below reads the lines in their current layout.
             RoomPreprocessor.VersionFix(ref lines);
-            string[] size = lines[1].Split('*');
 
             //If The Number Is -1, There Is No Water. Anything Else And You Will Have Water
             if ((lines[1].Split('|')[1] == "-1" || CheckLiquid(self)) && !RemixMenu.AllWater.Value)
@@ -201,7 +200,7 @@ public class Beached : BaseUnityPlugin
             self.waterInFrontOfTerrain = Convert.ToInt32(lines[1].Split('|')[2], CultureInfo.InvariantCulture) == 1;
         }
 
-            size = lines[1].Split('|')[0].Split('*');
+            string[] size = lines[1].Split('|')[0].Split('*');
             self.Width = Convert.ToInt32(size[0], CultureInfo.InvariantCulture);
             self.Height = Convert.ToInt32(size[1], CultureInfo.InvariantCulture);
             string[] angle = lines[2].Split('|')[0].Split('*');
@@ -212,7 +211,7 @@ public class Beached : BaseUnityPlugin
             {
                 // Camera Y is flipped against the room height in pixels at 20 per tile. With
                 // Height 40 and a file value of 100 this gives -(800 - 800 + 100) = -100.
-                self.cameraPositions[i] = new Vector2(Convert.ToSingle(cameras[i].Split(',')[0], CultureInfo.InvariantCulture), -(800f - (float)self.Height * 20f + Convert.ToSingle(cameras[i].Split(',')[1], CultureInfo.InvariantCulture)));
+                self.cameraPositions[i] = new Vector2(Convert.ToSingle(cameras[i].Split(',')[0], CultureInfo.InvariantCulture), -(800f - self.Height * 20f + Convert.ToSingle(cameras[i].Split(',')[1], CultureInfo.InvariantCulture)));
             }
             self.DefaultTile = null;
             // Items are placed only on the first realization of a room in a live world. Arena
@@ -239,16 +238,13 @@ public class Beached : BaseUnityPlugin
                     {
                         spawn = (UnityEngine.Random.value < 0.75f);
                     }
-                    bool flag3 = spawn;
-                    if (flag3)
+                    if (spawn)
                     {
                         EntityID newID = self.game.GetNewID(-self.abstractRoom.index);
                         int type = Convert.ToInt32(items[i].Split(',')[0], CultureInfo.InvariantCulture);
-                        bool flag4 = type != 0;
-                        if (flag4)
+                        if (type != 0)
                         {
-                            bool flag5 = type == 1;
-                            if (flag5)
+                            if (type == 1)
                             {
                                 self.abstractRoom.AddEntity(new AbstractSpear(self.world, null, new WorldCoordinate(self.abstractRoom.index, itemTile.x, itemTile.y, -1), newID, false));
                             }
